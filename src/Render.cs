@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using iTextSharp.text;
 using iTextSharp.text.pdf;
 
 namespace FireFormPDF
@@ -67,7 +68,7 @@ namespace FireFormPDF
             // 1.0327 would print as 1.03.
             ByteBuffer.HighPrecision = true;
             var reader = new PdfReader(file);
-            var document = new iTextSharp.text.Document(reader.GetPageSizeWithRotation(1));
+            var document = new Document(reader.GetPageSizeWithRotation(1));
             using (var output = new FileStream(shifted, FileMode.Create))
             {
                 var writer = PdfWriter.GetInstance(document, output);
@@ -84,6 +85,7 @@ namespace FireFormPDF
                 }
                 document.Close();
             }
+            reader.Close();
         }
     }
 }
