@@ -68,8 +68,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             // PrintType is reduced to a fit-to-page flag, and every other PrintType value is
             // passed as false.
@@ -119,8 +118,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
@@ -283,8 +281,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
@@ -328,8 +325,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
@@ -473,8 +469,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
@@ -516,8 +511,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
@@ -665,8 +659,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
@@ -706,8 +699,7 @@ namespace FireFormPDF.Forms2023
             //prepare the data
             var dataToApply = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.EveryRecipientOnItsOwnPage, parameters.DefaultData);
 
-            var test = Assembly.GetExecutingAssembly();
-            var resourceForm = test.GetManifestResourceStream(RESOURCE_NAME);
+            var resourceForm = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
             var generator = new Generate(resourceForm, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FitToPage);
 
