@@ -46,21 +46,21 @@ namespace FireFormPDF.Forms2023
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
 
-            var numToPrint = ExtractOperableItems(forms);
+            var formsToPrint = ExtractOperableItems(forms);
             // Callers must pass at least one I_1098_T. An empty or non-matching list throws here,
             // before any template is opened.
-            if (numToPrint.Count == 0)
+            if (formsToPrint.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
                 // Only a concrete _1098_T supplies ToFieldData; any other I_1098_T implementation
                 // arrives here as null.
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -100,17 +100,17 @@ namespace FireFormPDF.Forms2023
         public void Print(List<object> forms, PrintParameters parameters)
         {
             //get only the ones that are printable forms
-            var numToPrint = ExtractOperableItems(forms);
-            if (numToPrint.Count == 0)
+            var formsToPrint = ExtractOperableItems(forms);
+            if (formsToPrint.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -260,20 +260,20 @@ namespace FireFormPDF.Forms2023
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
 
-            var numToPrint = ExtractOperableItems(forms);
+            var formsToPrint = ExtractOperableItems(forms);
             // At least one I_1098_T is required; otherwise this throws before the template is
             // read.
-            if (numToPrint.Count == 0)
+            if (formsToPrint.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
                 // Any I_1098_T that is not a _1098_T comes through as null here.
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -307,17 +307,17 @@ namespace FireFormPDF.Forms2023
         public void Print(List<object> forms, PrintParameters parameters)
         {
             //get only the ones that are printable forms
-            var numToPrint = ExtractOperableItems(forms);
-            if (numToPrint.Count == 0)
+            var formsToPrint = ExtractOperableItems(forms);
+            if (formsToPrint.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -449,8 +449,8 @@ namespace FireFormPDF.Forms2023
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
 
-            var numToPrint = ExtractOperableItems(forms);
-            if (numToPrint.Count == 0)
+            var formsToPrint = ExtractOperableItems(forms);
+            if (formsToPrint.Count == 0)
             {
                 // An input list holding no I_1098_T throws here.
                 throw new Exception("No printable forms found");
@@ -458,10 +458,10 @@ namespace FireFormPDF.Forms2023
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
                 // Non-_1098_T implementations of I_1098_T become null here.
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -492,18 +492,18 @@ namespace FireFormPDF.Forms2023
         public void Print(List<object> forms, PrintParameters parameters)
         {
             //get only the ones that are printable forms
-            var numToPrint = ExtractOperableItems(forms);
+            var formsToPrint = ExtractOperableItems(forms);
             // Same precondition as PrintToPDF: at least one I_1098_T.
-            if (numToPrint.Count == 0)
+            if (formsToPrint.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -639,8 +639,8 @@ namespace FireFormPDF.Forms2023
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
 
-            var numToPrint = ExtractOperableItems(forms);
-            if (numToPrint.Count == 0)
+            var formsToPrint = ExtractOperableItems(forms);
+            if (formsToPrint.Count == 0)
             {
                 // Thrown when no input object implements I_1098_T.
                 throw new Exception("No printable forms found");
@@ -648,10 +648,10 @@ namespace FireFormPDF.Forms2023
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
                 // A non-_1098_T implementation arrives here as null.
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
@@ -681,17 +681,17 @@ namespace FireFormPDF.Forms2023
         public void Print(List<object> forms, PrintParameters parameters)
         {
             //get only the ones that are printable forms
-            var numToPrint = ExtractOperableItems(forms);
-            if (numToPrint.Count == 0)
+            var formsToPrint = ExtractOperableItems(forms);
+            if (formsToPrint.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             //reformat the data
             var data = new List<List<FieldData>>();
-            foreach (var num in numToPrint)
+            foreach (var form in formsToPrint)
             {
-                var frm = num as _1098_T;
+                var frm = form as _1098_T;
                 var oneFormData = frm.ToFieldData();
                 data.Add(oneFormData);
             }
