@@ -39,8 +39,7 @@ namespace FireFormPDF.Forms2023
         public List<I_1098_T> ExtractOperableItems(List<object> objects)
         {
             Type type = typeof(I_1098_T);
-            var allForms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
-            return allForms;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -61,8 +60,7 @@ namespace FireFormPDF.Forms2023
                 // Only a concrete _1098_T supplies ToFieldData; any other I_1098_T implementation
                 // arrives here as null.
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -111,8 +109,7 @@ namespace FireFormPDF.Forms2023
             foreach (var form in formsToPrint)
             {
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -253,8 +250,7 @@ namespace FireFormPDF.Forms2023
         public List<I_1098_T> ExtractOperableItems(List<object> objects)
         {
             Type type = typeof(I_1098_T);
-            var allForms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
-            return allForms;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -274,8 +270,7 @@ namespace FireFormPDF.Forms2023
             {
                 // Any I_1098_T that is not a _1098_T comes through as null here.
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -318,8 +313,7 @@ namespace FireFormPDF.Forms2023
             foreach (var form in formsToPrint)
             {
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -442,8 +436,7 @@ namespace FireFormPDF.Forms2023
         public List<I_1098_T> ExtractOperableItems(List<object> objects)
         {
             Type type = typeof(I_1098_T);
-            var allForms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
-            return allForms;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -462,8 +455,7 @@ namespace FireFormPDF.Forms2023
             {
                 // Non-_1098_T implementations of I_1098_T become null here.
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -504,8 +496,7 @@ namespace FireFormPDF.Forms2023
             foreach (var form in formsToPrint)
             {
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -632,8 +623,7 @@ namespace FireFormPDF.Forms2023
         public List<I_1098_T> ExtractOperableItems(List<object> objects)
         {
             Type type = typeof(I_1098_T);
-            var allForms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
-            return allForms;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1098_T)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -652,8 +642,7 @@ namespace FireFormPDF.Forms2023
             {
                 // A non-_1098_T implementation arrives here as null.
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
@@ -692,8 +681,7 @@ namespace FireFormPDF.Forms2023
             foreach (var form in formsToPrint)
             {
                 var frm = form as _1098_T;
-                var oneFormData = frm.ToFieldData();
-                data.Add(oneFormData);
+                data.Add(frm.ToFieldData());
             }
 
             //prepare the data
